@@ -76,8 +76,8 @@ namespace Garmada
     }
 
     /// <summary>
-    /// Direction from b toward a in degrees, 0 up and clockwise, matching pol2cart: a straight
-    /// above b gives 0, to its right gives 90.
+    /// Direction from a toward b in degrees, 0 up and clockwise, matching pol2cart: b straight
+    /// above a gives 0, to its right gives 90.
     /// </summary>
     double get_angle (Vector2 a, Vector2 b)
     {
@@ -196,8 +196,9 @@ namespace Garmada
       maingame_screen = new RenderTarget2D (GraphicsDevice,
         maingame_size,
         maingame_size,
-        1,
-        SurfaceFormat.Color);
+        false,
+        SurfaceFormat.Color,
+        DepthFormat.None);
 
       base.Initialize ();
     }
@@ -323,7 +324,7 @@ namespace Garmada
       for (int n = 0; n < fleet[curfleet].size; n++)
       {
         if (n % 4 == 0)
-          new_ship (curfleet + 1);
+          new_ship (curfleet);
         else
           new_ship (0);
       }
@@ -612,10 +613,10 @@ namespace Garmada
     {
       // The game is drawn into its own 640 square target, then placed centred in the window by
       // Draw.
-      GraphicsDevice.SetRenderTarget (0, maingame_screen);
+      GraphicsDevice.SetRenderTarget (maingame_screen);
       GraphicsDevice.Clear (Color.DimGray);
 
-      spriteBatch.Begin ();
+      spriteBatch.Begin (SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
       player.draw (spriteBatch, all_textures);
 
@@ -635,7 +636,7 @@ namespace Garmada
 
       spriteBatch.End ();
 
-      GraphicsDevice.SetRenderTarget (0, null);
+      GraphicsDevice.SetRenderTarget (null);
     }
 
     protected override void Draw (GameTime gameTime)
@@ -651,7 +652,7 @@ namespace Garmada
       r.Y = GraphicsDevice.Viewport.Height / 2 - maingame_size / 2;
       r.Width = maingame_size;
       r.Height = maingame_size;
-      spriteBatch.Draw (maingame_screen.GetTexture (), r, Color.White);
+      spriteBatch.Draw (maingame_screen, r, Color.White);
 
       spriteBatch.End ();
 
