@@ -67,18 +67,24 @@ namespace Garmada.Tests
     {
       List<Vector2> flight = new List<Vector2> ();
       int shots = 0;
-      press ("a up");
-      run (quiet, (g, n) =>
+      try
       {
-        bullet_class[] shot = get<bullet_class[]> (g, "shot");
-        shots = get<int> (g, "numshots");
-        // Held for 20 frames, let go for 5, pressed again for 5.
-        if (n == 10 || n == 35) press ("a down");
-        if (n == 30 || n == 40) press ("a up");
-        if (n == 30) Assert.Equal (1, shots);
-        if (shots > 0 && shot[0].visible) flight.Add (shot[0].pos);
-        return n < 140;
-      });
+        run (quiet, (g, n) =>
+        {
+          bullet_class[] shot = get<bullet_class[]> (g, "shot");
+          shots = get<int> (g, "numshots");
+          // Held for 20 frames, let go for 5, pressed again for 5.
+          if (n == 10 || n == 35) press ("a down");
+          if (n == 30 || n == 40) press ("a up");
+          if (n == 30) Assert.Equal (1, shots);
+          if (shots > 0 && shot[0].visible) flight.Add (shot[0].pos);
+          return n < 140;
+        });
+      }
+      finally
+      {
+        press ("a up");
+      }
       Assert.Equal (2, shots);
       Assert.InRange (flight.Count, 80, 90);
       Assert.Equal (new Vector2 (320, 577), flight[0]);
