@@ -14,11 +14,11 @@ namespace Garmada.Tests
   {
     static bool attached;
 
-    static void press (params string[] lines)
+    static void press (string line)
     {
       if (!attached) StartupHook.attach ();
       attached = true;
-      foreach (string line in lines) StartupHook.command (line);
+      StartupHook.command (line);
     }
 
     /// <summary>
