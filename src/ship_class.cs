@@ -12,7 +12,7 @@ namespace Garmada
   class ship_class : sprite_class
   {
     /// <summary>
-    /// Unused here; the shield frame is found from size instead.
+    /// Column of the shield frame on the sheet's second row.
     /// </summary>
     const int shieldtex_x = 2;
 
@@ -62,7 +62,7 @@ namespace Garmada
         // Two copies of the shield frame 45 degrees apart, taken from column 2 of the second row.
         spriteBatch.Draw (texture,
           pos,
-          new Rectangle ((int)size.X*2, (int)size.Y, (int)size.X, (int)size.Y),
+          new Rectangle ((int)size.X*shieldtex_x, (int)size.Y, (int)size.X, (int)size.Y),
           Color.White,
           (float)(shieldrot * Math.PI / 180.0),
           center,
@@ -71,7 +71,7 @@ namespace Garmada
           0);
         spriteBatch.Draw (texture,
           pos,
-          new Rectangle ((int)size.X*2, (int)size.Y, (int)size.X, (int)size.Y),
+          new Rectangle ((int)size.X*shieldtex_x, (int)size.Y, (int)size.X, (int)size.Y),
           Color.White,
           (float)((shieldrot+45) * Math.PI / 180.0),
           center,
